@@ -26,14 +26,14 @@ namespace ExcelExporter
 
         public void SaveOption(string dir)
         {
-            var tempFile = Path.Combine("c:\\", GetKey().GetHashCode().ToString());
+            var tempFile = Path.Combine(Path.GetTempPath(), GetKey().GetHashCode().ToString());
             optionJson = dir;
             File.WriteAllText(tempFile,optionJson);
         }
 
         public void ReloadOption()
         {
-            var tempFile = Path.Combine("c:\\", GetKey().GetHashCode().ToString());
+            var tempFile = Path.Combine(Path.GetTempPath(), GetKey().GetHashCode().ToString());
             if (File.Exists(tempFile))
                 optionJson=File.ReadAllText(tempFile);
         }
