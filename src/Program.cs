@@ -32,7 +32,8 @@ namespace ExcelExporter
 
             var workbook = args[0];
             var sheet = args[1];
-            var exportName = args.Length == 3 ? args[2] : history.GetHistroy(ExportHistoryController.GetRelativePath(workbook), sheet);
+            var excelFile = ExportHistoryController.GetRelativePath(workbook);
+            var exportName = args.Length == 3 ? args[2] : history.GetHistroy(excelFile, sheet);
             if (string.IsNullOrEmpty(GlobalOption.Instance.optionJson))
             {
                 Logger.Instance.Log(ELogType.ERROR, "没有导出选项，请先用 -option 设置");
@@ -51,7 +52,7 @@ namespace ExcelExporter
             if (!ExporterInterface.Instance.Export(data, option, exportName))
                 return 1;
 
-            history.AddHistory(ExportHistoryController.GetRelativePath(workbook), sheet, exportName);
+            history.AddHistory(excelFile, sheet, exportName);
             history.Save();
             return 0;
         }
