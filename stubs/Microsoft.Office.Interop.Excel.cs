@@ -28,24 +28,15 @@ namespace Microsoft.Office.Interop.Excel
             {
                 do
                 {
-                    var rows = new List<object[]>();
-                    int cols = 0;
-                    while (reader.Read())
+                    var cells = Array.CreateInstance(typeof(object), new[] { reader.RowCount, reader.FieldCount }, new[] { 1, 1 });
+                    for (int r = 1; reader.Read(); ++r)
                     {
-                        var row = new object[reader.FieldCount];
-                        for (int c = 0; c < row.Length; ++c)
+                        for (int c = 0; c < reader.FieldCount; ++c)
                         {
                             var value = reader.GetValue(c);
-                            row[c] = value is DateTime ? ((DateTime)value).ToOADate() : value;
+                            cells.SetValue(value is DateTime ? ((DateTime)value).ToOADate() : value, r, c + 1);
                         }
-                        rows.Add(row);
-                        cols = Math.Max(cols, row.Length);
                     }
-
-                    var cells = Array.CreateInstance(typeof(object), new[] { rows.Count, cols }, new[] { 1, 1 });
-                    for (int r = 0; r < rows.Count; ++r)
-                        for (int c = 0; c < rows[r].Length; ++c)
-                            cells.SetValue(rows[r][c], r + 1, c + 1);
                     workbook.Worksheets.Add(new Worksheet { Name = reader.Name, UsedRange = new Range { Value2 = cells } });
                 } while (reader.NextResult());
             }
