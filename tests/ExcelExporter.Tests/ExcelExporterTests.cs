@@ -58,8 +58,16 @@ namespace ExcelExporter.Tests
         {
             Assert.True(ExporterInterface.Instance.Export(LoadItems(), Option("TextExporter"), "Items"));
 
-            Assert.Equal(Lines("id\tname\tprice", "1\tSword\t1.5", "2\t\t3", "3\tLong\\nBow\t12"), File.ReadAllText("out/Items.txt"));
+            var table = Lines("id\tname\tprice", "1\tSword\t1.5", "2\t\t3", "3\tLong\\nBow\t12");
+            Assert.Equal(table, File.ReadAllText("out/Items.txt"));
             Assert.Equal((byte)'i', File.ReadAllBytes("out/Items.txt")[0]);
+
+            // an empty display name is no reason to stop
+            var data = LoadItems();
+            data[1, 2] = null;
+            File.Delete("out/Items.txt");
+            Assert.True(ExporterInterface.Instance.Export(data, Option("TextExporter"), "Items"));
+            Assert.Equal(table, File.ReadAllText("out/Items.txt"));
         }
 
         [Fact]
@@ -103,6 +111,13 @@ namespace ExcelExporter.Tests
 
             Assert.Contains("ERROR: 导出器：Nope不存在", log_);
             Assert.True(File.Exists("out/table/txt/Items.txt"));
+
+            // a column without a type fails the code terminals and the export, not the other terminals
+            var data = LoadItems();
+            data[3, 2] = null;
+            Assert.False(ExporterInterface.Instance.Export(data, Option("CSSourceExporter", "CppSourceExporter", "TextExporter"), "Items"));
+            Assert.Equal(2, log_.FindAll(line => line == "ERROR: out/Items导出失败！").Count);
+            Assert.True(File.Exists("out/Items.txt"));
         }
 
         [Fact]

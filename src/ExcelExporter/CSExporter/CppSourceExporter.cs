@@ -34,7 +34,9 @@ namespace ExcelExporter
                 for (int i = 0; i < source.headers.Count; i++)
                 {
                     var header = source.headers[i];
-                    var outputType = sShowCodeTypeMap_[header.dataType];
+                    string outputType;
+                    if (!sShowCodeTypeMap_.TryGetValue(header.dataType, out outputType))
+                        return false;
                     tf.AppendFormat("{0} {1};", outputType, header.exportName).AppendLine();
                 }
                 tf.AppendLine();

@@ -66,11 +66,12 @@ namespace ExcelExporter
             if (source == null)
                 return false;
 
+            var ret = true;
             foreach (var option_ in option.terminals)
             {
-                ExportItem(source, option_.exporter, option_.directory);
+                ret &= ExportItem(source, option_.exporter, option_.directory);
             }
-            return true;
+            return ret;
         }
 
         private bool ExportItem(Table source, string exporterName, string directory)
@@ -133,9 +134,9 @@ namespace ExcelExporter
             for (int c = 1; c <= nCols; ++c)
             {
                 var header = new TableHeader();
-                header.showName = data[1, c].ToString();
-                header.exportName = data[2, c].ToString();
-                header.dataType = data[3, c].ToString();
+                header.showName = Convert.ToString(data[1, c]);
+                header.exportName = Convert.ToString(data[2, c]);
+                header.dataType = Convert.ToString(data[3, c]);
                 table.headers.Add(header);
             }
 
