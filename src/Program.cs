@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using ExfSoft.Json;
+using Newtonsoft.Json;
 using Excel = Microsoft.Office.Interop.Excel;
 
 namespace ExcelExporter
@@ -39,7 +39,7 @@ namespace ExcelExporter
                 Logger.Instance.Log(ELogType.ERROR, "没有导出选项，请先用 -option 设置");
                 return 1;
             }
-            var option = JsonConvert.ToObject<ExportOption>(GlobalOption.Instance.optionJson);
+            var option = JsonConvert.DeserializeObject<ExportOption>(GlobalOption.Instance.optionJson);
 
             var app = new Excel.Application();
             var data = ExcelLoader.LoadExcel(workbook, sheet, app);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ExfSoft.Json;
+using Newtonsoft.Json;
 using System.IO;
 
 namespace ExcelExporter
@@ -115,7 +115,7 @@ namespace ExcelExporter
             try
             {
                 var outputStr = System.IO.File.ReadAllText(sFileName);
-                histroy_ = JsonConvert.ToObject<History>(outputStr);
+                histroy_ = JsonConvert.DeserializeObject<History>(outputStr);
             }
             catch (System.Exception ex)
             {
@@ -143,7 +143,7 @@ namespace ExcelExporter
                 return false;
             }
 
-            var json= JsonConvert.ToJson(histroy_);
+            var json= JsonConvert.SerializeObject(histroy_);
             System.IO.File.WriteAllText(sFileName,json);
 
             return true;
