@@ -33,7 +33,7 @@ namespace ExcelExporter
             var workbook = args[0];
             var sheet = args[1];
             var excelFile = ExportHistoryController.GetRelativePath(workbook);
-            var exportName = args.Length == 3 ? args[2] : history.GetHistroy(excelFile, sheet);
+            var exportName = args.Length == 3 ? args[2] : history.GetHistory(excelFile, sheet);
             if (string.IsNullOrEmpty(GlobalOption.Instance.optionJson))
             {
                 Logger.Instance.Log(ELogType.ERROR, "没有导出选项，请先用 -option 设置");

@@ -164,9 +164,9 @@ namespace ExcelExporter.Tests
             history.Save("history.json");
 
             var reloaded = new ExportHistoryController("history.json");
-            Assert.Equal("Two", reloaded.GetHistroy("a.xlsx", "Sheet1"));
-            Assert.Equal("Three", reloaded.GetHistroy("b.xlsx", "Sheet2"));
-            Assert.Equal("", reloaded.GetHistroy("b.xlsx", "Sheet3"));
+            Assert.Equal("Two", reloaded.GetHistory("a.xlsx", "Sheet1"));
+            Assert.Equal("Three", reloaded.GetHistory("b.xlsx", "Sheet2"));
+            Assert.Equal("", reloaded.GetHistory("b.xlsx", "Sheet3"));
             Assert.Equal(new object[] { "a.xlsx", "b.xlsx" }, reloaded.GetAllFile());
         }
 

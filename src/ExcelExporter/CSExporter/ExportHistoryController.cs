@@ -23,7 +23,7 @@ namespace ExcelExporter
 
     class ExportHistoryController
     {
-        History histroy_;
+        History history_;
 
         public ExportHistoryController():this(AConfigDefine.EXPORT_HISTORY_FILE)
         {
@@ -32,8 +32,8 @@ namespace ExcelExporter
         public ExportHistoryController(string sHistoryFile)
         {
             Load(sHistoryFile);
-            if (histroy_ == null)
-                histroy_ = new History();
+            if (history_ == null)
+                history_ = new History();
         }
         internal static string GetRelativePath(string basePath, string targetPath)
         {
@@ -97,8 +97,8 @@ namespace ExcelExporter
 
         internal object[] GetAllFile()
         {
-            var result = new System.Collections.ArrayList(histroy_.items.Count);
-            foreach (var item in histroy_.items)
+            var result = new System.Collections.ArrayList(history_.items.Count);
+            foreach (var item in history_.items)
             {
                 result.Add(GetFullPath(item.excelFile));
             }
@@ -115,7 +115,7 @@ namespace ExcelExporter
             try
             {
                 var outputStr = System.IO.File.ReadAllText(sFileName);
-                histroy_ = JsonConvert.DeserializeObject<History>(outputStr);
+                history_ = JsonConvert.DeserializeObject<History>(outputStr);
             }
             catch (System.Exception ex)
             {
@@ -123,9 +123,9 @@ namespace ExcelExporter
                 return false;
             }
 
-            if (histroy_ == null)
+            if (history_ == null)
             {
-                histroy_ = new History();
+                history_ = new History();
             }
 
             return true;
@@ -143,15 +143,15 @@ namespace ExcelExporter
                 return false;
             }
 
-            var json= JsonConvert.SerializeObject(histroy_);
+            var json= JsonConvert.SerializeObject(history_);
             System.IO.File.WriteAllText(sFileName,json);
 
             return true;
         }
 
-        public string GetHistroy(string excelFile, string sheetName)
+        public string GetHistory(string excelFile, string sheetName)
         {
-            var item=histroy_.items.Find(i => i.excelFile == excelFile);
+            var item=history_.items.Find(i => i.excelFile == excelFile);
             if (item == null)
                 return string.Empty;
             var sheetItem = item.sheetItems.Find(i => i.sheetName == sheetName);
@@ -165,12 +165,12 @@ namespace ExcelExporter
         {
             if (string.IsNullOrEmpty(excelFile) || string.IsNullOrEmpty(exportName))
                 return false;
-            var item = histroy_.items.Find(i => i.excelFile == excelFile);
+            var item = history_.items.Find(i => i.excelFile == excelFile);
             if (item ==null)
             {
                 item = new HistoryItem();
                 item.excelFile = excelFile;
-                histroy_.items.Add(item);
+                history_.items.Add(item);
             }
             var sheetItem=item.sheetItems.Find(i=>i.sheetName == sheetName);
             if (sheetItem == null)
