@@ -67,9 +67,9 @@ namespace ExcelExporter
                 return false;
 
             var ret = true;
-            foreach (var option_ in option.terminals)
+            foreach (var terminal in option.terminals)
             {
-                ret &= ExportItem(source, option_.exporter, option_.directory);
+                ret &= ExportItem(source, terminal.exporter, terminal.directory);
             }
             return ret;
         }
