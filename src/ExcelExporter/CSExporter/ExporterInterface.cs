@@ -113,8 +113,7 @@ namespace ExcelExporter
             {
                 if (item.Name.ToLower() == name.ToLower())
                 {
-                    var ret = Activator.CreateInstance(item);
-                    return (ExporterBase)ret;
+                    return (ExporterBase)Activator.CreateInstance(item);
                 }
             }
             return null;
